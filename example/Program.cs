@@ -9,7 +9,7 @@ for(string line;(line=Console.ReadLine())!=null;){
  var word=line.Trim().Split(' ',3,StringSplitOptions.RemoveEmptyEntries);if(word.Length==0)continue;string rest=line.Trim().Substring(word[0].Length).Trim();
  switch(word[0]){
   case "click" when word.Length==3:PlayerLoop.Click(float.Parse(word[1]),float.Parse(word[2]));break;
-  case "press":var b=PlayerLoop.Shown.FirstOrDefault(d=>d.Button&&d.Text.Contains(rest));if(b==null){Console.WriteLine("No button shows \""+rest+"\".");continue;}PlayerLoop.Click(b.Rect.x+b.Rect.width/2,b.Rect.y+b.Rect.height/2);break;
+  case "press":if(!PlayerLoop.Press(rest)){Console.WriteLine("No button shows \""+rest+"\".");continue;}break;
   case "tile" when word.Length==3:var s=Camera.main.WorldToScreenPoint(TacticsView.Cell(int.Parse(word[1]),int.Parse(word[2])));PlayerLoop.Click(s.x,Screen.height-s.y);break;
   case "send" when word.Length>1:host.SendMessage(word[1],word.Length>2?word[2]:null);break;
   case "wait" when word.Length==2:Run(float.Parse(word[1]));break;

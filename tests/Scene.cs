@@ -1,4 +1,4 @@
-using System;using System.Collections.Generic;using System.IO;using System.Linq;using System.Text.Json;using System.Threading;using UnityEngine;using AstraTactics;
+using System;using System.Collections.Generic;using System.IO;using System.Linq;using System.Text.Json;using System.Threading;using UnityEngine;using AstraTactics;using Xunit;
 [assembly:Xunit.CollectionBehavior(DisableTestParallelization=true)]
 /// <summary>
 /// The scene as the example builds it, on a save file of its own, driven through the stand-in's
@@ -14,7 +14,7 @@ sealed class Scene{public readonly string Save;public readonly GameObject Host;p
  public void Settle(){var end=DateTime.Now.AddSeconds(5);for(int i=0;i<2||Shows("Saving shortly")&&DateTime.Now<end;i++){PlayerLoop.Frame();Thread.Sleep(5);}}
  public bool Shows(string text)=>PlayerLoop.Shown.Any(d=>d.Text.Contains(text));
  public Drawn Button(string text)=>PlayerLoop.Shown.First(d=>d.Button&&d.Text.Contains(text));
- public void Press(string text,bool settle=true){var r=Button(text).Rect;PlayerLoop.Click(r.x+r.width/2,r.y+r.height/2);if(settle)Settle();else PlayerLoop.Frame();}
+ public void Press(string text,bool settle=true){Assert.True(PlayerLoop.Press(text),text);if(settle)Settle();else PlayerLoop.Frame();}
  public void Tile(int x,int z){var s=Camera.main.WorldToScreenPoint(TacticsView.Cell(x,z));PlayerLoop.Click(s.x,UnityEngine.Screen.height-s.y);Settle();}
  public void Send(string method,string text=null){Host.SendMessage(method,text);Settle();}
  public Unit Unit(string name)=>Game.State.units.First(u=>u.name==name);

@@ -18,7 +18,7 @@ public class Texture:Object{}
 public class Texture2D:Texture{public static Texture2D whiteTexture{get;}=new Texture2D();}
 public static class GUI{public static bool enabled;public static Color color,backgroundColor;public static Matrix4x4 matrix;public static GUISkin skin=new GUISkin();
  static Vector2 origin;static readonly Stack<Vector2> views=new();
- internal static void Reset(){enabled=true;color=backgroundColor=Color.white;matrix=Matrix4x4.identity;origin=default;views.Clear();GUILayout.area=default;}
+ internal static void Reset(){enabled=true;color=backgroundColor=Color.white;matrix=Matrix4x4.identity;origin=default;views.Clear();}
  internal static void Draw(Rect r,string text,bool button){if(Event.current.type==EventType.Repaint)PlayerLoop.Shown.Add(new Drawn(text,new Rect((r.x+origin.x)*matrix.m00,(r.y+origin.y)*matrix.m11,r.width*matrix.m00,r.height*matrix.m11),button,enabled));}
  public static void Label(Rect position,string text,GUIStyle style=null)=>Draw(position,text,false);
  public static void Box(Rect position,string text)=>Draw(position,text,false);
@@ -35,7 +35,7 @@ public class GUILayoutOption{internal float height;}
 /// Lays labels out top-down in the area, each as high as its lines at its font size; text is
 /// measured at half the font size a character, as no font is loaded.
 /// </summary>
-public static class GUILayout{internal static Rect area;static float y,scrollEnd;static int flexible=-1;
+public static class GUILayout{static Rect area;static float y,scrollEnd;static int flexible=-1;
  public static void BeginArea(Rect screenRect){area=screenRect;y=0;flexible=-1;}
  /// <summary>
  /// What follows a FlexibleSpace is pushed down to the bottom of the area.

@@ -19,6 +19,10 @@ public static class PlayerLoop{static readonly List<(Object obj,float time)> doo
  /// </summary>
  public static void Click(float x,float y){foreach(var type in new[]{EventType.MouseDown,EventType.MouseUp})input.Enqueue(new Event{type=type,pixel=new Vector2(x,y)});}
  /// <summary>
+ /// A click at the centre of the first button last drawn whose text contains the given text; false when none does.
+ /// </summary>
+ public static bool Press(string text){var b=Shown.FirstOrDefault(d=>d.Button&&d.Text.Contains(text));if(b!=null)Click(b.Rect.x+b.Rect.width/2,b.Rect.y+b.Rect.height/2);return b!=null;}
+ /// <summary>
  /// One frame: each new behaviour's Start, every Update, OnGUI once for each input event and once to
  /// draw, then the destructions that are due.
  /// </summary>
