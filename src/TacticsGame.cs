@@ -9,7 +9,8 @@ public class TacticsGame : MonoBehaviour
     public Material WorldMaterial;
     public bool ShowProfile;
     /// <summary>
-    /// The key is fixed, so every profile on this computer reads and writes the same save slot.
+    /// Each profile's campaign is kept under this key followed by "/" and its id, so profiles on
+    /// this computer never share a save slot.
     /// </summary>
     public const string LocalSaveKey="astra-breach-desktop-save-v1";
     const string SaveLocation="local";
@@ -44,9 +45,9 @@ public class TacticsGame : MonoBehaviour
         try{
             // The save is written and flushed before the reply is built, so the state echoed back
             // is what PlayerPrefs now holds.
-            if(action=="save"){PlayerPrefs.SetString(LocalSaveKey,msg.state);PlayerPrefs.Save();}
+            if(action=="save"){PlayerPrefs.SetString(LocalSaveKey+"/"+msg.profileId,msg.state);PlayerPrefs.Save();}
             ReceiveCampaign(JsonUtility.ToJson(new CloudReply{profileId=commander.id,
-                state=PlayerPrefs.GetString(LocalSaveKey,""),revision=cloudRevision+(action=="save"?1:0),
+                state=PlayerPrefs.GetString(LocalSaveKey+"/"+msg.profileId,""),revision=cloudRevision+(action=="save"?1:0),
                 error="",requestId=pending}));
         }catch(Exception){pending="";conflict=true;
             sync="Local save failed. Check available disk space and permissions, then retry.";}

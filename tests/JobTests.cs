@@ -5,7 +5,8 @@ using System.IO;using System.Linq;using UnityEngine;using Xunit;
 public class JobTests{
  [Fact]public void StartsAsTheLocalCommanderOnANewCampaign(){var s=new Scene();Assert.True(s.Shows("COMMANDER Local Commander"));Assert.True(s.Shows("COMMAND CENTER"));Assert.Equal(4,s.Game.State.roster.Count);}
  [Fact]public void WebsiteProfileSwitchesTheCommanderAndLoadsTheCampaign(){var s=new Scene();s.Press("Pulse weapons");
-  s.Send("ReceiveProfile","{\"id\":\"web-7\",\"username\":\"ada\",\"displayName\":\"Ada\"}");Assert.True(s.Shows("COMMANDER Ada"));Assert.True(s.Shows("Pulse weapons 1/3"));}
+  s.Send("ReceiveProfile","{\"id\":\"web-7\",\"username\":\"ada\",\"displayName\":\"Ada\"}");Assert.True(s.Shows("COMMANDER Ada"));Assert.True(s.Shows("Pulse weapons 0/3"));s.Press("Composite armor");
+  s.Send("ReceiveProfile","{\"id\":\"desktop-local\",\"displayName\":\"Local Commander\"}");Assert.Equal((1,0),(s.Saved.tech,s.Saved.armor));Assert.True(s.Shows("Pulse weapons 1/3"));}
  [Theory][InlineData("ReceiveProfile","{\"id\":\"\",\"displayName\":\"Ada\"}")][InlineData("ReceiveProfile","{\"id\":")][InlineData("ClearProfile",null)]
  public void SigningOutHidesTheCampaign(string method,string text){var s=new Scene();s.Send(method,text);Assert.True(s.Shows("THE COLONY NEEDS A COMMANDER"));Assert.Null(s.Game.State);Assert.False(s.Button("Your profile").Enabled);}
  [Fact]public void ProfilePanelShowsTheProfileAndReturns(){var s=new Scene();s.Press("Your profile");

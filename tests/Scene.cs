@@ -20,4 +20,4 @@ sealed class Scene{public readonly string Save;public readonly GameObject Host;p
  public Unit Unit(string name)=>Game.State.units.First(u=>u.name==name);
  public static IEnumerable<MeshRenderer> Parts(string name)=>UnityEngine.Object.FindObjectsOfType<MeshRenderer>().Where(r=>r.name==name);
  public static (int,int) CellOf(Component c)=>(Mathf.RoundToInt(c.transform.position.x),Mathf.RoundToInt(c.transform.position.z));
- public Campaign Saved=>JsonUtility.FromJson<Campaign>(JsonSerializer.Deserialize<Dictionary<string,string>>(File.ReadAllText(Save))[TacticsGame.LocalSaveKey]);}
+ public Campaign Saved=>JsonUtility.FromJson<Campaign>(JsonSerializer.Deserialize<Dictionary<string,string>>(File.ReadAllText(Save))[TacticsGame.LocalSaveKey+"/desktop-local"]);}
