@@ -72,7 +72,7 @@ public class TacticsGame : MonoBehaviour
                 // Any shape mismatch is treated as an unsupported save. The roster must hold
                 // exactly 4 operatives and cover exactly 144 entries, because the UI indexes them
                 // directly.
-                if(State==null||State.schema!=1||State.roster==null||State.roster.Count!=4||State.cover==null||State.cover.Length!=144||State.units==null)throw new Exception();
+                if(State==null||State.schema!=1||State.roster==null||State.roster.Count!=4||State.cover==null||State.cover.Length!=AstraTactics.TacticsRules.Size*AstraTactics.TacticsRules.Size||State.units==null)throw new Exception();
                 Rules=new AstraTactics.TacticsRules(State);Rules.Shot=view.Trace;
                 // Selection falls back to the first living operative, or 0 if none is alive.
                 selected=State.units.FirstOrDefault(u=>!u.enemy&&u.Alive)?.id??0;target=-1;dirty=false;conflict=false;mode="move";view.SetVisible(true);Rebuild();

@@ -23,7 +23,7 @@ public class TacticsView:MonoBehaviour{
  /// </summary>
  public void Rebuild(Campaign campaign,TacticsRules rules,int selected){if(world!=null){world.gameObject.SetActive(false);Destroy(world.gameObject);}world=new GameObject("Procedural Colony").transform;figures.Clear();destinations.Clear();Part("Floating foundation",new Vector3(5.5f,-.55f,5.5f),new Vector3(13,.9f,13),new Color(.07f,.1f,.14f),world);
   // The cube mesh is centred, so lifting it by h/2 rests its base on the floor.
-  for(int z=0;z<12;z++)for(int x=0;x<12;x++){var color=(x+z)%2==0?new Color(.18f,.25f,.29f):new Color(.21f,.28f,.32f);if(x==5||x==6)color=new Color(.12f,.17f,.21f);Part("Tile "+x+","+z,Cell(x,z,-.045f),new Vector3(.96f,.09f,.96f),color,world);int c=campaign.cover[x+z*12];float h=c==0?0:c==2?1.75f:.65f;if(h>0)Part(c==2?"Full cover / power column":"Half cover / cargo crate",Cell(x,z,h/2),new Vector3(.85f,h,.85f),c==2?new Color(.21f,.29f,.38f):new Color(.43f,.46f,.32f),world);if(h>0)Part("Cover stripe",Cell(x,z,h*.75f),new Vector3(.9f,.08f,.9f),c==2?new Color(.15f,.7f,.8f):new Color(.9f,.64f,.2f),world);}
+  for(int z=0;z<TacticsRules.Size;z++)for(int x=0;x<TacticsRules.Size;x++){var color=(x+z)%2==0?new Color(.18f,.25f,.29f):new Color(.21f,.28f,.32f);if(x==5||x==6)color=new Color(.12f,.17f,.21f);Part("Tile "+x+","+z,Cell(x,z,-.045f),new Vector3(.96f,.09f,.96f),color,world);int c=campaign.cover[x+z*TacticsRules.Size];float h=c==0?0:c==2?1.75f:.65f;if(h>0)Part(c==2?"Full cover / power column":"Half cover / cargo crate",Cell(x,z,h/2),new Vector3(.85f,h,.85f),c==2?new Color(.21f,.29f,.38f):new Color(.43f,.46f,.32f),world);if(h>0)Part("Cover stripe",Cell(x,z,h*.75f),new Vector3(.9f,.08f,.9f),c==2?new Color(.15f,.7f,.8f):new Color(.9f,.64f,.2f),world);}
   for(int i=0;i<6;i++){Part("Perimeter antenna",new Vector3(-1.1f,1.2f,i*2),new Vector3(.12f,2.4f,.12f),new Color(.25f,.35f,.42f),world);Part("Beacon",new Vector3(-1.1f,2.45f,i*2),new Vector3(.2f,.15f,.2f),new Color(.3f,.95f,.8f),world);}
   foreach(var u in campaign.units)if(u.Alive)DrawUnit(u);
   if(campaign.phase=="battle")Highlights(rules,selected);}
@@ -36,9 +36,9 @@ public class TacticsView:MonoBehaviour{
  /// Highlights are children of world, so after a rebuild they may already be destroyed; hence the
  /// null check.
  /// </summary>
- public void Highlights(TacticsRules rules,int selected){foreach(var g in transient)if(g!=null)Destroy(g);transient.Clear();var unit=rules.C.units.Find(v=>v.id==selected&&v.Alive)??null;if(unit==null)return;var reach=rules.Reachable(unit);
+ public void Highlights(TacticsRules rules,int selected){foreach(var g in transient)if(g!=null)Destroy(g);transient.Clear();var unit=rules.C.units.Find(v=>v.id==selected&&v.Alive);if(unit==null)return;var reach=rules.Reachable(unit);
   // With MoveRange 5 and 2 ap, costs 1-5 are teal (one move) and 6-10 amber (both actions).
-  for(int i=0;i<144;i++)if(reach[i]>0&&reach[i]<=rules.MoveRange(unit)*unit.ap){var green=reach[i]<=rules.MoveRange(unit);transient.Add(Part("Movement highlight",Cell(i%12,i/12,.015f),new Vector3(.83f,.018f,.83f),green?new Color(.08f,.42f,.5f):new Color(.43f,.35f,.13f),world));}
+  for(int i=0;i<TacticsRules.Size*TacticsRules.Size;i++)if(reach[i]>0&&reach[i]<=rules.MoveRange(unit)*unit.ap){var green=reach[i]<=rules.MoveRange(unit);transient.Add(Part("Movement highlight",Cell(i%TacticsRules.Size,i/TacticsRules.Size,.015f),new Vector3(.83f,.018f,.83f),green?new Color(.08f,.42f,.5f):new Color(.43f,.35f,.13f),world));}
   transient.Add(Part("Selected unit",Cell(unit.x,unit.z,.035f),new Vector3(.94f,.035f,.94f),new Color(.75f,1,.3f),world));}
  /// <summary>
  /// The tap's y is flipped because Unity screen space starts bottom-left; rounding snaps to the

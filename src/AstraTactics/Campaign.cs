@@ -10,7 +10,7 @@ namespace AstraTactics{
  /// One cover entry per tile of the 12x12 board, indexed x+z*12; the view draws 0 as open, 2 as
  /// full cover, anything else as half cover.
  /// </summary>
- public int schema=1;public List<Operative> roster=new List<Operative>();public List<Unit> units=new List<Unit>();public int[] cover=new int[144];
+ public int schema=1;public List<Operative> roster=new List<Operative>();public List<Unit> units=new List<Unit>();public int[] cover=new int[TacticsRules.Size*TacticsRules.Size];
  /// <summary>
  /// Names and roles pair by index, so both arrays need at least four entries.
  /// </summary>
