@@ -1,6 +1,6 @@
 using System.IO;using System.Linq;using UnityEngine;using Xunit;
 /// <summary>
-/// One test a job of ../shared/JOBS.md, played on the screen as a player plays it.
+/// One test for each thing a player does, played on the screen as a player plays it.
 /// </summary>
 public class JobTests{
  [Fact]public void StartsAsTheLocalCommanderOnANewCampaign(){var s=new Scene();Assert.True(s.Shows("COMMANDER Local Commander"));Assert.True(s.Shows("COMMAND CENTER"));Assert.Equal(4,s.Game.State.roster.Count);}
