@@ -38,7 +38,7 @@ public class TacticsView:MonoBehaviour{
  /// </summary>
  public void Highlights(TacticsRules rules,int selected){foreach(var g in transient)if(g!=null)Destroy(g);transient.Clear();var unit=rules.C.units.Find(v=>v.id==selected&&v.Alive);if(unit==null)return;var reach=rules.Reachable(unit);
   // With MoveRange 5 and 2 ap, costs 1-5 are teal (one move) and 6-10 amber (both actions).
-  for(int i=0;i<TacticsRules.Size*TacticsRules.Size;i++)if(reach[i]>0&&reach[i]<=rules.MoveRange(unit)*unit.ap){var green=reach[i]<=rules.MoveRange(unit);transient.Add(Part("Movement highlight",Cell(i%TacticsRules.Size,i/TacticsRules.Size,.015f),new Vector3(.83f,.018f,.83f),green?new Color(.08f,.42f,.5f):new Color(.43f,.35f,.13f),world));}
+  for(int i=0;i<reach.Length;i++)if(reach[i]>0&&reach[i]<=rules.MoveRange(unit)*unit.ap){var green=reach[i]<=rules.MoveRange(unit);transient.Add(Part("Movement highlight",Cell(i%TacticsRules.Size,i/TacticsRules.Size,.015f),new Vector3(.83f,.018f,.83f),green?new Color(.08f,.42f,.5f):new Color(.43f,.35f,.13f),world));}
   transient.Add(Part("Selected unit",Cell(unit.x,unit.z,.035f),new Vector3(.94f,.035f,.94f),new Color(.75f,1,.3f),world));}
  /// <summary>
  /// The tap's y is flipped because Unity screen space starts bottom-left; rounding snaps to the
